@@ -24,7 +24,7 @@ public sealed class HttpTranslationClient : ApiClientBase, ITranslationClient
     /// The base. prefix reaches the inherited delete: this method shares its name, so an
     /// unqualified call with a string path could bind back to itself.
     /// </summary>
-    public Task DeleteAsync(string language, CancellationToken ct = default)
+    public new Task DeleteAsync(string language, CancellationToken ct = default)
         => base.DeleteAsync(ApiRoutes.Translation(language), ct);
 
     /// <summary>

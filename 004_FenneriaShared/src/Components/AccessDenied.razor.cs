@@ -9,6 +9,7 @@ public partial class AccessDenied
 {
     [Parameter] public string? Title { get; set; }
     [Parameter] public string? Text { get; set; }
+    [Inject] private IStringLocalizer<AppStrings> L { get; set; } = default!;
 
     /// <summary>
     /// Only fills values the caller left null, so FeatureGate's own title and text are kept; null

@@ -9,6 +9,7 @@ namespace Fenneria.Shared.Components;
 public partial class AvailabilityBadge
 {
     [Parameter] public DateOnly? AvailableFrom { get; set; }
+    [Inject] private IStringLocalizer<AppStrings> L { get; set; } = default!;
 
     private DateOnly Today => DateOnly.FromDateTime(DateTime.Today);
 

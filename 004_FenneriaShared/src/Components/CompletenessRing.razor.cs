@@ -17,4 +17,5 @@ public partial class CompletenessRing
     [Parameter] public string? Label { get; set; }
 
     [CascadingParameter(Name = "DarkMode")] private bool Dark { get; set; }
+    [Inject] private IStringLocalizer<AppStrings> L { get; set; } = default!;
 }

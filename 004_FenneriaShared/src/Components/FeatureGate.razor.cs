@@ -18,6 +18,7 @@ public partial class FeatureGate
 
     [CascadingParameter] private Task<AuthenticationState>? AuthState { get; set; }
     [Inject] private IAppEnvironment Environment { get; set; } = default!;
+    [Inject] private IStringLocalizer<AppStrings> L { get; set; } = default!;
 
     /// <summary>Welche Funktion geschützt wird.</summary>
     [Parameter][EditorRequired] public AppFeature Feature { get; set; }

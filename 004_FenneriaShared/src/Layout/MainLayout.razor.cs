@@ -44,7 +44,7 @@ public class MainLayout : LayoutComponentBase, IDisposable
     /// Admin links depend on both the role claim and the platform, so an admin can still get no
     /// admin section on some platforms.
     /// </summary>
-    private bool ShowAdmin => FeatureAccess.IsAvailable(AppFeature.AdminDashboard, Environment.Platform, isAdmin);
+    private bool ShowAdmin => FeatureAccess.IsAvailable(AppFeature.Admin, Environment.Platform, isAdmin);
 
     /// <summary>
     /// TextKey is a localizer key, not display text. Href is relative to the app's base path, with
@@ -55,22 +55,22 @@ public class MainLayout : LayoutComponentBase, IDisposable
     private static readonly NavItem[] AllUserItems =
     {
         new("", "Nav_Home", "home", AppFeature.Home),
-        new("profil", "Nav_Profile", "user", AppFeature.Profile),
+        new("profil", "Nav_Profile", "user", AppFeature.ProfileEditor),
         new("projekte", "Nav_Projects", "briefcase", AppFeature.Projects),
         new("skills", "Nav_Skills", "tags", AppFeature.Skills),
         new("verfuegbarkeit", "Nav_Availability", "calendar", AppFeature.Availability),
-        new("vermittler", "Nav_Brokers", "send", AppFeature.Brokers),
-        new("uebersetzungen", "Nav_Translations", "translate", AppFeature.Translations),
+        new("vermittler", "Nav_Brokers", "send", AppFeature.NotifyBrokers),
+        new("uebersetzungen", "Nav_Translations", "translate", AppFeature.Translation),
         new("export", "Nav_Export", "download", AppFeature.Export),
         new("einstellungen", "Nav_Settings", "settings", AppFeature.Settings),
     };
 
     private static readonly NavItem[] AdminItems =
     {
-        new("admin", "Nav_Dashboard", "chart", AppFeature.AdminDashboard),
-        new("admin/benutzer", "Nav_Users", "users", AppFeature.AdminDashboard),
-        new("admin/skills", "Nav_SkillCatalog", "layers", AppFeature.AdminDashboard),
-        new("admin/aktivitaeten", "Nav_Activities", "activity", AppFeature.AdminDashboard),
+        new("admin", "Nav_Dashboard", "chart", AppFeature.Admin),
+        new("admin/benutzer", "Nav_Users", "users", AppFeature.Admin),
+        new("admin/skills", "Nav_SkillCatalog", "layers", AppFeature.Admin),
+        new("admin/aktivitaeten", "Nav_Activities", "activity", AppFeature.Admin),
     };
 
     // The bottom bar shown on mobile platforms offers five tabs.
@@ -79,7 +79,7 @@ public class MainLayout : LayoutComponentBase, IDisposable
         new("", "Nav_Start", "home", AppFeature.Home),
         new("verfuegbarkeit", "Nav_AvailableShort", "calendar", AppFeature.Availability),
         new("skills", "Nav_Skills", "tags", AppFeature.Skills),
-        new("vermittler", "Nav_Brokers", "send", AppFeature.Brokers),
+        new("vermittler", "Nav_Brokers", "send", AppFeature.NotifyBrokers),
         new("export", "Nav_ExportShort", "download", AppFeature.Export),
     };
 

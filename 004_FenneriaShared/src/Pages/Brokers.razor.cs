@@ -733,9 +733,9 @@ namespace Fenneria.Shared.Pages
             // culture; it ends when the method returns.
             using var scope = CultureScope.For(language);
             subject = BrokerMessages.DefaultSubject(source);
-            // The body template is always built for PDF, whatever attachment is picked in the
+            // The body template is always built for Short, whatever attachment is picked in the
             // dropdown.
-            message = BrokerMessages.DefaultBody(source, AttachmentKind.Pdf);
+            message = BrokerMessages.DefaultBody(source, AttachmentKind.Short);
         }
 
         private async Task SetLanguageAsync(string code)
@@ -849,7 +849,7 @@ namespace Fenneria.Shared.Pages
             // The editor works on a copy, so cancelling the dialog leaves the list entry
             // unchanged; the list is only updated with the entry the server returns on save.
             editing = broker is null
-                ? new Broker { IsActive = true, PreferredAttachment = AttachmentKind.Pdf }
+                ? new Broker { IsActive = true, PreferredAttachment = AttachmentKind.Short }
                 : new Broker
                 {
                     Id = broker.Id, Company = broker.Company, ContactName = broker.ContactName,

@@ -331,7 +331,7 @@ public class ProfileEditor : ComponentBase
         builder.CloseComponent();
 
         builder.OpenComponent<FeatureGate>(4);
-        builder.AddComponentParameter(5, "Feature", AppFeature.Profile);
+        builder.AddComponentParameter(5, "Feature", AppFeature.ProfileEditor);
         // The whole editor is rendered only inside FeatureGate for the profile feature.
         builder.AddAttribute(6, "ChildContent", (RenderFragment)BuildPage);
         builder.CloseComponent();
@@ -564,7 +564,7 @@ public class ProfileEditor : ComponentBase
         builder.AddComponentParameter(7, "AddLabel", L["Profile_AddKeyFact"].Value);
         builder.AddComponentParameter(8, "Sortable", true);
         builder.AddComponentParameter(9, "OnChanged", EventCallback.Factory.Create(this, Touch));
-        // Drag reordering writes positions back into SortOrder, so the saved order follows the
+        // Moving a row writes positions back into SortOrder, so the saved order follows the
         // screen.
         builder.AddComponentParameter(10, "SetSortOrder", (Action<KeyFact, int>)((k, o) => k.SortOrder = o));
         // New facts start as the "since" kind, five years back, matching SetFactKind's default.
@@ -797,14 +797,14 @@ public class ProfileEditor : ComponentBase
                 item.AddAttribute(1, "class", "form-grid");
                 AddField(item, 2, "field", L["Profile_FieldTitle"],
                     TextBox(group.Title, v => group.Title = v, () => group.Title,
-                        listSection == ListSection.Other ? L["Profile_RowNoTitlePlaceholder"] : L["Profile_RowTitlePlaceholder"]));
+                        listSection == ListSection.FurtherKnowledge ? L["Profile_RowNoTitlePlaceholder"] : L["Profile_RowTitlePlaceholder"]));
                 AddField(item, 3, "field", L["Profile_RowDisplay"], display =>
                     AddCheck<SfSwitch<bool>>(display, 0, "check mt-8", group.AsBullets, v => group.AsBullets = v, () => group.AsBullets, L["Profile_RowAsBullets"]));
                 AddField(item, 4, "field full", L["Profile_RowItems"],
                     TextArea(group.Items, v => group.Items = v, () => group.Items, 4, resizable: true));
-                // Only these two sections expose SortOrder as a number. Elsewhere, drag order sets
-                // it through SetSortOrder, and the step of 5 leaves gaps between positions.
-                if (listSection is ListSection.Industries or ListSection.Roles)
+                // Only these two sections expose SortOrder as a number. Elsewhere, the move buttons
+                // set it through SetSortOrder in steps of 10, leaving gaps for this field's step of 5.
+                if (listSection is ListSection.Industries or ListSection.Services)
                 {
                     AddField(item, 5, "field", L["Profile_RowPosition"], position =>
                     {

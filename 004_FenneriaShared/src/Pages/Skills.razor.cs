@@ -71,6 +71,10 @@ public partial class Skills : ComponentBase
     /// hidden.
     /// </summary>
     bool IsNewSkill => !string.IsNullOrWhiteSpace(query) && Match is null;
+    /// <summary>
+    /// A catalog skill can be added as it is; a new name needs a category to be proposed under.
+    /// </summary>
+    bool CanAdd => Match is not null || IsNewSkill && newCategoryId is not null;
 
     bool busy;
 

@@ -13,7 +13,7 @@ namespace Fenneria.Shared.Pages.Admin;
 
 /// <summary>
 /// Admin-only page. The real content is also wrapped in a FeatureGate for
-/// AppFeature.AdminDashboard, so the role alone does not decide what is shown.
+/// AppFeature.Admin, so the role alone does not decide what is shown.
 /// </summary>
 [Authorize(Roles = "Admin")]
 [Route("/admin")]
@@ -132,7 +132,7 @@ public class Dashboard : ComponentBase
         builder.CloseComponent();
         builder.AddMarkupContent(4, "\n\n");
         builder.OpenComponent<FeatureGate>(5);
-        builder.AddComponentParameter(6, "Feature", AppFeature.AdminDashboard);
+        builder.AddComponentParameter(6, "Feature", AppFeature.Admin);
         // Everything below the title is rendered only through the FeatureGate's ChildContent.
         builder.AddAttribute(7, "ChildContent", (RenderFragment)RenderContent);
         builder.CloseComponent();
