@@ -53,7 +53,7 @@ public class ProfileJobTests(AppHost host)
     }
 
     [Fact]
-    public async Task Profile_edits_a_field_and_a_key_fact_saves_them_and_discard_restores_the_saved_state()
+    public async Task Profile_headline_photo_and_new_key_fact_are_saved_with_ids_and_discard_restores_the_saved_state()
     {
         await SignInFreshConsultantAsync();
         using var ctx = host.CreateContext();
@@ -66,20 +66,20 @@ public class ProfileJobTests(AppHost host)
         Assert.Equal(5, page.FindAll(".sf-tab-item").Count);
 
         // Person tab: headline and photo.
-        Field(page, L["Profile_Headline"]).Input("Cloud-Architektin");
+        await Field(page, L["Profile_Headline"]).InputAsync("Cloud-Architektin");
         page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary([0x89, 0x50, 0x4E, 0x47], "foto.png", contentType: "image/png"));
         page.WaitForAssertion(() => Assert.StartsWith("data:image/png;base64,", page.Find(".avatar img").GetAttribute("src")), Wait);
         Assert.True(Dirty());
 
         // Summary tab: a key fact through the EditableList, starting as the "since" kind.
-        Tab(1).Click();
+        await Tab(1).ClickAsync(new());
         var keyFacts = page.FindAll(".edit-list")[0];
         var add = keyFacts.QuerySelectorAll("button.btn-tertiary")[^1];
         Assert.Contains(L["Profile_AddKeyFact"].Value, add.TextContent);
-        add.Click();
+        await add.ClickAsync(new());
         var row = page.FindAll(".edit-list")[0].QuerySelector(".edit-row")!;
         Assert.Equal((DateTime.Today.Year - 5).ToString(), row.QuerySelector("input.sf-numeric")!.GetAttribute("value"));
-        row.QuerySelector("input.sf-textbox")!.Input("Jahre Erfahrung");
+        await row.QuerySelector("input.sf-textbox")!.InputAsync("Jahre Erfahrung");
 
         await page.Find(".save-bar button.sf-btn-primary").ClickAsync(new());
         Assert.False(Dirty());
@@ -92,8 +92,8 @@ public class ProfileJobTests(AppHost host)
         Assert.Equal(("Jahre Erfahrung", DateTime.Today.Year - 5, 10), (fact.Label, fact.SinceYear, fact.SortOrder));
 
         // Discard throws away unsaved edits and shows the stored values again.
-        Tab(0).Click();
-        Field(page, L["Profile_Headline"]).Input("Verworfen");
+        await Tab(0).ClickAsync(new());
+        await Field(page, L["Profile_Headline"]).InputAsync("Verworfen");
         Assert.True(Dirty());
         await Discard().ClickAsync(new());
         Assert.False(Dirty());
@@ -119,10 +119,10 @@ public class ProfileJobTests(AppHost host)
 
         // From the catalogue, picked among the suggestions, at level 4 as a top skill.
         Assert.True(AddButton().HasAttribute("disabled"));
-        page.Find("input.sf-autocomplete").Input(known);
+        await page.Find("input.sf-autocomplete").InputAsync(known);
         Assert.Contains(page.FindAll("datalist option"), o => o.GetAttribute("value") == known);
-        page.Find(".sf-rating button[aria-label='4']").Click();
-        page.Find("input.sf-switch").Change(true);
+        await page.Find(".sf-rating button[aria-label='4']").ClickAsync(new());
+        await page.Find("input.sf-switch").ChangeAsync(true);
         Assert.Equal(L["Common_Add"].Value, AddButton().TextContent);
         await AddButton().ClickAsync(new());
         var added = Assert.Single(await Stored());
@@ -130,11 +130,11 @@ public class ProfileJobTests(AppHost host)
         Assert.Contains("top", Chip(known).ClassList);
 
         // A new name is a proposal; it needs a category before Add turns on.
-        page.Find("input.sf-autocomplete").Input(proposed);
+        await page.Find("input.sf-autocomplete").InputAsync(proposed);
         Assert.Equal(L["Skills_ProposeAndAdd"].Value, AddButton().TextContent);
         Assert.Contains(proposed, page.Find(".help").TextContent);
         Assert.True(AddButton().HasAttribute("disabled"));
-        page.Find("select.sf-dropdown").Change("0");
+        await page.Find("select.sf-dropdown").ChangeAsync("0");
         Assert.False(AddButton().HasAttribute("disabled"));
         await AddButton().ClickAsync(new());
         var proposal = (await Stored()).Single(s => s.Skill?.Name == proposed);
@@ -142,16 +142,16 @@ public class ProfileJobTests(AppHost host)
         Assert.Contains("pending", Chip(proposed).ClassList);
 
         // Level, note and top in the dialog.
-        Chip(known).Click();
-        page.Find(".sf-dialog .sf-rating button[aria-label='2']").Click();
-        page.Find(".sf-dialog input.sf-textbox").Input("Nur Grundlagen");
-        page.Find(".sf-dialog input.sf-switch").Change(false);
+        await Chip(known).ClickAsync(new());
+        await page.Find(".sf-dialog .sf-rating button[aria-label='2']").ClickAsync(new());
+        await page.Find(".sf-dialog input.sf-textbox").InputAsync("Nur Grundlagen");
+        await page.Find(".sf-dialog input.sf-switch").ChangeAsync(false);
         await page.Find(".sf-dialog-footer button.sf-btn-primary").ClickAsync(new());
         Assert.Empty(page.FindAll(".sf-dialog"));
         var edited = (await Stored()).Single(s => s.SkillId == catalog[0].Id);
         Assert.Equal((2, "Nur Grundlagen", false), (edited.Level, edited.Note, edited.IsTopSkill));
 
-        Chip(known).Click();
+        await Chip(known).ClickAsync(new());
         await page.Find(".sf-dialog-footer button.btn-secondary").ClickAsync(new());
         Assert.DoesNotContain(await Stored(), s => s.SkillId == catalog[0].Id);
         Assert.DoesNotContain(page.FindAll("button.skill-chip"), c => c.TextContent.Contains(known));
@@ -167,10 +167,10 @@ public class ProfileJobTests(AppHost host)
         var page = ctx.Render<Availability>();
         page.WaitForElement("input.sf-datepicker", Wait);
 
-        page.Find("input.sf-datepicker").Change("2030-05-01");
-        page.Find("input.sf-slider").Input("60");
-        page.Find("select.sf-dropdown").Change(Array.IndexOf(Enum.GetValues<WorkMode>(), WorkMode.Remote).ToString());
-        page.Find("textarea").Input("Gern remote");
+        await page.Find("input.sf-datepicker").ChangeAsync("2030-05-01");
+        await page.Find("input.sf-slider").InputAsync("60");
+        await page.Find("select.sf-dropdown").ChangeAsync(Array.IndexOf(Enum.GetValues<WorkMode>(), WorkMode.Remote).ToString());
+        await page.Find("textarea").InputAsync("Gern remote");
         Assert.Contains(L["AvailabilityPage_Percent", 60].Value, page.Find("label b").TextContent);
         await page.Find("button.sf-btn-primary").ClickAsync(new());
 
@@ -180,7 +180,7 @@ public class ProfileJobTests(AppHost host)
         Assert.Single(page.FindAll("p.small.muted.mt-16"));
         Assert.Equal(navigation.BaseUri, navigation.Uri);
 
-        page.Find("textarea").Input("Ab Mai");
+        await page.Find("textarea").InputAsync("Ab Mai");
         await page.Find(".row button.btn-secondary").ClickAsync(new());
         Assert.Equal("Ab Mai", (await Client<IProfileClient>().GetHomeAsync()).Availability.Note);
         Assert.EndsWith("vermittler?informieren=1", navigation.Uri);
@@ -198,9 +198,9 @@ public class ProfileJobTests(AppHost host)
         async Task<IReadOnlyList<Broker>> Stored() => await Client<IBrokerClient>().GetBrokersAsync();
 
         await page.Find("button.btn-light").ClickAsync(new());
-        Boxes()[0].Input("Alpha Vermittlung");
-        Boxes()[2].Input("team@alpha.example");
-        page.Find(".sf-dialog select.sf-dropdown").Change(Array.IndexOf(Enum.GetValues<AttachmentKind>(), AttachmentKind.Long).ToString());
+        await Boxes()[0].InputAsync("Alpha Vermittlung");
+        await Boxes()[2].InputAsync("team@alpha.example");
+        await page.Find(".sf-dialog select.sf-dropdown").ChangeAsync(Array.IndexOf(Enum.GetValues<AttachmentKind>(), AttachmentKind.Long).ToString());
         await SaveAsync();
         Assert.Empty(page.FindAll(".sf-dialog"));
         var created = Assert.Single(await Stored());
@@ -209,7 +209,7 @@ public class ProfileJobTests(AppHost host)
         Assert.Equal("Alpha Vermittlung", page.Find(".list-item .title").TextContent);
 
         await page.Find(".list-item button.icon-btn").ClickAsync(new());
-        Boxes()[0].Input("Beta Vermittlung");
+        await Boxes()[0].InputAsync("Beta Vermittlung");
         await SaveAsync();
         var edited = Assert.Single(await Stored());
         Assert.Equal((created.Id, "Beta Vermittlung"), (edited.Id, edited.Company));
@@ -237,15 +237,15 @@ public class ProfileJobTests(AppHost host)
         IElement Send() => page.Find("button.sf-btn-primary");
 
         Assert.Equal("Verfügbarkeit und Profil – Erika Muster", page.Find("input.sf-textbox").GetAttribute("value"));
-        page.FindAll("button.btn-tertiary").Single(b => b.TextContent == L["Common_None"]).Click();
+        await page.FindAll("button.btn-tertiary").Single(b => b.TextContent == L["Common_None"]).ClickAsync(new());
         Assert.True(Send().HasAttribute("disabled"));
-        foreach (var box in page.FindAll(".list-item input.sf-checkbox")) box.Change(true);
+        for (var i = 0; i < 2; i++) await page.FindAll(".list-item input.sf-checkbox")[i].ChangeAsync(true);
         Assert.Equal(L["Brokers_SendTo_Other", 2].Value, Send().TextContent);
 
         await page.Find(".chip-select button[lang=en]").ClickAsync(new());
         Assert.Equal("Availability and profile – Erika Muster", page.Find("input.sf-textbox").GetAttribute("value"));
         Assert.StartsWith("Hello,", page.Find("textarea").GetAttribute("value"));
-        page.Find("input.sf-textbox").Input("Available from May");
+        await page.Find("input.sf-textbox").InputAsync("Available from May");
         await Send().ClickAsync(new());
 
         var toast = Assert.Single(toasts);
@@ -267,6 +267,9 @@ public class ProfileJobTests(AppHost host)
     public async Task Export_creates_the_chosen_pdf_hands_it_to_the_device_and_shows_it_inline()
     {
         await SignInFreshConsultantAsync();
+        var stored = await Client<IProfileClient>().GetProfileAsync();
+        stored.Phone = "+49 30 1234567";
+        await Client<IProfileClient>().SaveProfileAsync(stored);
         await Client<ITranslationClient>().TranslateAsync("en");
         using var ctx = host.CreateContext();
         ctx.JSInterop.Setup<string>("fenneria.createObjectUrl", _ => true).SetResult("blob:fenneria/preview");
@@ -275,15 +278,19 @@ public class ProfileJobTests(AppHost host)
         var page = ctx.Render<Export>();
         page.WaitForElement("button[data-export-language=en]", Wait);
 
-        page.Find("button[data-export-language=en]").Click();
-        page.FindAll(".choice-card")[1].Click();
-        page.FindAll("input.sf-switch")[0].Change(true);
+        await page.Find("button[data-export-language=en]").ClickAsync(new());
+        await page.FindAll(".choice-card")[1].ClickAsync(new());
+        // Hide contact details.
+        await page.FindAll("input.sf-switch")[1].ChangeAsync(true);
         await page.Find("button.sf-btn-primary").ClickAsync(new());
 
         var file = Assert.Single(toasts).Text!;
         Assert.StartsWith("SHORT_Erika_Muster_", file);
         var opened = Path.Combine(Path.GetDirectoryName(FileSystem.Current.CacheDirectory)!, "opened", file);
-        Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(opened)[..4]));
+        var pdf = System.Text.Encoding.Latin1.GetString(File.ReadAllBytes(opened));
+        Assert.StartsWith("%PDF", pdf);
+        Assert.Contains("(Erika Muster)", pdf);
+        Assert.DoesNotContain("1234567", pdf);
         Assert.Contains(file, page.Find(".card-header .muted.small").TextContent);
         var home = await Client<IProfileClient>().GetHomeAsync();
         Assert.Equal(1, home.ExportCount);

@@ -1,4 +1,3 @@
-using AngleSharp.Dom;
 using Bunit;
 using Fenneria.Client;
 using Fenneria.Domain;
@@ -95,7 +94,7 @@ public class ShellAndAdminJobTests(AppHost host)
         var store = App<ITokenStore>();
         var session = (await store.GetAsync())!;
 
-        // Refused: the app still believes in the session until Home's call comes back 401.
+        // Refused: the app still believes in the session until the page's call comes back 401.
         await store.SaveAsync(session with { AccessToken = "abgelaufen" });
         using (var ctx = Context())
         {
