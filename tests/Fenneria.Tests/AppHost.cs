@@ -2,6 +2,12 @@ using Bunit;
 using Fenneria.Api;
 using Fenneria.Client;
 using Fenneria.Domain;
+using Fenneria.Domain.Api;
+using Fenneria.Domain.Versioning;
+using Fenneria.Maui.Services;
+using Fenneria.Shared.Services;
+using Fenneria.Shared.Versioning;
+using Microsoft.AspNetCore.Components;
 using Fenneria.Maui;
 using Fenneria.Maui.Host;
 using Microsoft.AspNetCore.Authorization;
@@ -43,16 +49,26 @@ public sealed class AppHost : IAsyncLifetime
 
     /// <summary>
     /// A bunit context whose services fall back to the app's. bunit's own placeholders for the auth
-    /// services are replaced by the app's, so pages see the session the app holds.
+    /// services are replaced by the app's, so pages see the session the app holds. The services
+    /// MauiProgram registers per web view (scoped) are made again here, so they use the context's
+    /// NavigationManager and JS runtime and start fresh, as a new web view would.
     /// </summary>
-    public BunitContext CreateContext()
+    public BunitContext CreateContext(IAppEnvironment? environment = null)
     {
         var ctx = new BunitContext();
+        var app = App.Services;
         ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        ctx.Services.AddSingleton(App.Services.GetRequiredService<AuthenticationStateProvider>());
-        ctx.Services.AddSingleton(App.Services.GetRequiredService<IAuthorizationService>());
+        ctx.Services.AddSingleton(app.GetRequiredService<AuthenticationStateProvider>());
+        ctx.Services.AddSingleton(app.GetRequiredService<IAuthorizationService>());
         ctx.Services.AddCascadingAuthenticationState();
-        ctx.Services.AddFallbackServiceProvider(App.Services);
+        if (environment is not null) ctx.Services.AddSingleton(environment);
+        ctx.Services.AddScoped<ThemeService>();
+        ctx.Services.AddScoped<ToastService>();
+        ctx.Services.AddScoped<ISessionService>(sp => new MauiSessionService(
+            app.GetRequiredService<ITokenStore>(), app.GetRequiredService<TokenAuthenticationStateProvider>(), sp.GetRequiredService<NavigationManager>()));
+        ctx.Services.AddScoped<IUiPreferences>(sp => new MauiUiPreferences(sp.GetRequiredService<NavigationManager>()));
+        ctx.Services.AddScoped(_ => new UpdateMonitor(app.GetRequiredService<IReleaseSource>(), app.GetRequiredService<IAppUpdater>()));
+        ctx.Services.AddFallbackServiceProvider(app);
         return ctx;
     }
 
@@ -61,6 +77,18 @@ public sealed class AppHost : IAsyncLifetime
     {
         await App.Services.GetRequiredService<HttpAuthClient>().LoginAsync(email, password);
         App.Services.GetRequiredService<TokenAuthenticationStateProvider>().NotifyChanged();
+    }
+
+    /// <summary>A new consultant with an untouched profile, made as the admin does it, then signed in.</summary>
+    public async Task SignInFreshConsultantAsync(string firstName, string lastName)
+    {
+        await SignInAsync("admin@fenneria.test", "admin123!");
+        var email = $"berater-{Guid.NewGuid():N}@fenneria.test";
+        await App.Services.GetRequiredService<IAdminClient>().CreateUserAsync(new CreateUserRequest
+        {
+            Email = email, FirstName = firstName, LastName = lastName, Password = "geheim123!",
+        });
+        await SignInAsync(email, "geheim123!");
     }
 
     public async Task SignOutAsync()

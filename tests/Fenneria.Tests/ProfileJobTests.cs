@@ -28,18 +28,6 @@ public class ProfileJobTests(AppHost host)
 
     private T Client<T>() where T : notnull => host.App.Services.GetRequiredService<T>();
 
-    /// <summary>Made as the admin does it, then signed in as that consultant ("Erika Muster").</summary>
-    private async Task SignInFreshConsultantAsync()
-    {
-        await host.SignInAsync("admin@fenneria.test", "admin123!");
-        var email = $"berater-{Guid.NewGuid():N}@fenneria.test";
-        await Client<IAdminClient>().CreateUserAsync(new CreateUserRequest
-        {
-            Email = email, FirstName = "Erika", LastName = "Muster", Password = "geheim123!",
-        });
-        await host.SignInAsync(email, "geheim123!");
-    }
-
     /// <summary>The input of the form field whose label reads <paramref name="label"/>.</summary>
     private static IElement Field<T>(IRenderedComponent<T> page, string label) where T : IComponent =>
         page.FindAll(".field").First(f => f.QuerySelector("label")?.TextContent == label).QuerySelector("input, textarea, select")!;
@@ -55,7 +43,7 @@ public class ProfileJobTests(AppHost host)
     [Fact]
     public async Task Profile_headline_photo_and_new_key_fact_are_saved_with_ids_and_discard_restores_the_saved_state()
     {
-        await SignInFreshConsultantAsync();
+        await host.SignInFreshConsultantAsync("Erika", "Muster");
         using var ctx = host.CreateContext();
         var L = ctx.Services.GetRequiredService<IStringLocalizer<AppStrings>>();
         var page = ctx.Render<ProfileEditor>();
@@ -104,7 +92,7 @@ public class ProfileJobTests(AppHost host)
     [Fact]
     public async Task Skills_added_from_the_catalogue_proposed_edited_and_removed_reach_the_server()
     {
-        await SignInFreshConsultantAsync();
+        await host.SignInFreshConsultantAsync("Erika", "Muster");
         var catalog = await Client<ISkillCatalogClient>().GetSkillsAsync();
         var categories = await Client<ISkillCatalogClient>().GetCategoriesAsync();
         var known = catalog[0].Name;
@@ -160,7 +148,7 @@ public class ProfileJobTests(AppHost host)
     [Fact]
     public async Task Availability_is_saved_and_save_and_notify_goes_on_to_the_broker_page()
     {
-        await SignInFreshConsultantAsync();
+        await host.SignInFreshConsultantAsync("Erika", "Muster");
         using var ctx = host.CreateContext();
         var L = ctx.Services.GetRequiredService<IStringLocalizer<AppStrings>>();
         var navigation = ctx.Services.GetRequiredService<NavigationManager>();
@@ -189,7 +177,7 @@ public class ProfileJobTests(AppHost host)
     [Fact]
     public async Task Brokers_created_edited_and_deleted_on_the_desktop_page_reach_the_server()
     {
-        await SignInFreshConsultantAsync();
+        await host.SignInFreshConsultantAsync("Erika", "Muster");
         using var ctx = host.CreateContext();
         var page = ctx.Render<Brokers>();
         page.WaitForElement(".content", Wait);
@@ -224,7 +212,7 @@ public class ProfileJobTests(AppHost host)
     [Fact]
     public async Task Notifying_brokers_in_a_translated_language_lists_the_sends_and_counts_a_bad_address_as_failed()
     {
-        await SignInFreshConsultantAsync();
+        await host.SignInFreshConsultantAsync("Erika", "Muster");
         var brokers = Client<IBrokerClient>();
         var good = await brokers.SaveBrokerAsync(new Broker { Company = "Gut GmbH", Email = "kontakt@gut.example", IsActive = true });
         var bad = await brokers.SaveBrokerAsync(new Broker { Company = "Kaputt AG", Email = "keine-adresse", IsActive = true });
@@ -266,7 +254,7 @@ public class ProfileJobTests(AppHost host)
     [Fact]
     public async Task Export_creates_the_chosen_pdf_hands_it_to_the_device_and_shows_it_inline()
     {
-        await SignInFreshConsultantAsync();
+        await host.SignInFreshConsultantAsync("Erika", "Muster");
         var stored = await Client<IProfileClient>().GetProfileAsync();
         stored.Phone = "+49 30 1234567";
         await Client<IProfileClient>().SaveProfileAsync(stored);

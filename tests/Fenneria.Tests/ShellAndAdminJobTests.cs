@@ -37,38 +37,17 @@ public class ShellAndAdminJobTests(AppHost host)
     /// <summary>The platform's viewer and browser stand-in writes what the app opens here.</summary>
     private static string Opened => Path.Combine(Path.GetDirectoryName(FileSystem.Current.CacheDirectory)!, "opened");
 
-    /// <summary>
-    /// MauiProgram registers these per web view (scoped); made again in the bunit context so they use its
-    /// NavigationManager and JS runtime and start fresh, as a new web view would.
-    /// </summary>
-    private BunitContext Context(IAppEnvironment? environment = null)
-    {
-        var ctx = host.CreateContext();
-        var app = host.App.Services;
-        if (environment is not null) ctx.Services.AddSingleton(environment);
-        ctx.Services.AddScoped<ThemeService>();
-        ctx.Services.AddScoped<ToastService>();
-        ctx.Services.AddScoped<ISessionService>(sp => new MauiSessionService(
-            app.GetRequiredService<ITokenStore>(), app.GetRequiredService<TokenAuthenticationStateProvider>(), sp.GetRequiredService<NavigationManager>()));
-        ctx.Services.AddScoped<IUiPreferences>(sp => new MauiUiPreferences(sp.GetRequiredService<NavigationManager>()));
-        ctx.Services.AddScoped(_ => new UpdateMonitor(app.GetRequiredService<IReleaseSource>(), app.GetRequiredService<IAppUpdater>()));
-        return ctx;
-    }
-
     private static IRenderedComponent<Routes> RenderAt(BunitContext ctx, string path)
     {
         ctx.Services.GetRequiredService<NavigationManager>().NavigateTo(path);
         return ctx.Render<Routes>();
     }
 
-    /// <summary>A new consultant with an untouched profile, signed in.</summary>
+    /// <summary>A new consultant with an untouched profile, signed in; returns the last name.</summary>
     private async Task<string> FreshConsultantAsync()
     {
-        await host.SignInAsync("admin@fenneria.test", "admin123!");
         var name = "Neu" + Guid.NewGuid().ToString("N")[..8];
-        var email = $"{name.ToLowerInvariant()}@fenneria.test";
-        await App<IAdminClient>().CreateUserAsync(new CreateUserRequest { Email = email, FirstName = "Test", LastName = name, Password = "test123!" });
-        await host.SignInAsync(email, "test123!");
+        await host.SignInFreshConsultantAsync("Test", name);
         return name;
     }
 
@@ -76,7 +55,7 @@ public class ShellAndAdminJobTests(AppHost host)
     public async Task Sign_out_clears_the_session_and_shows_sign_in()
     {
         await host.SignInAsync("berater@fenneria.test", "berater123!");
-        using var ctx = Context();
+        using var ctx = host.CreateContext();
         var app = RenderAt(ctx, "/");
         app.WaitForElement(".app-shell", Wait);
 
@@ -96,7 +75,7 @@ public class ShellAndAdminJobTests(AppHost host)
 
         // Refused: the app still believes in the session until the page's call comes back 401.
         await store.SaveAsync(session with { AccessToken = "abgelaufen" });
-        using (var ctx = Context())
+        using (var ctx = host.CreateContext())
         {
             var app = RenderAt(ctx, "verfuegbarkeit");
             var navigation = ctx.Services.GetRequiredService<NavigationManager>();
@@ -106,7 +85,7 @@ public class ShellAndAdminJobTests(AppHost host)
 
         // Expired: anonymous at once, without asking the server.
         await store.SaveAsync(session with { ExpiresAt = DateTime.UtcNow.AddMinutes(-5) });
-        using (var ctx = Context())
+        using (var ctx = host.CreateContext())
         {
             var app = RenderAt(ctx, "skills");
             var navigation = ctx.Services.GetRequiredService<NavigationManager>();
@@ -122,7 +101,7 @@ public class ShellAndAdminJobTests(AppHost host)
             app.FindAll(selector).Select(a => a.GetAttribute("href") ?? "").ToArray();
 
         await host.SignInAsync("berater@fenneria.test", "berater123!");
-        using (var ctx = Context())
+        using (var ctx = host.CreateContext())
         {
             var app = RenderAt(ctx, "admin/benutzer");
             app.WaitForElement(".app-shell", Wait);
@@ -135,7 +114,7 @@ public class ShellAndAdminJobTests(AppHost host)
         }
 
         await host.SignInAsync("admin@fenneria.test", "admin123!");
-        using (var ctx = Context())
+        using (var ctx = host.CreateContext())
         {
             var app = RenderAt(ctx, "admin/benutzer");
             app.WaitForAssertion(() => Assert.Equal(["admin", "admin/benutzer", "admin/skills", "admin/aktivitaeten"],
@@ -158,7 +137,7 @@ public class ShellAndAdminJobTests(AppHost host)
     public async Task Mobile_shows_the_bottom_bar_and_a_notice_for_features_the_phone_lacks()
     {
         await host.SignInAsync("berater@fenneria.test", "berater123!");
-        using var ctx = Context(new PhoneEnvironment(App<IAppEnvironment>()));
+        using var ctx = host.CreateContext(new PhoneEnvironment(App<IAppEnvironment>()));
         var app = RenderAt(ctx, "projekte");
         app.WaitForElement(".app-shell.mobile", Wait);
 
@@ -178,7 +157,7 @@ public class ShellAndAdminJobTests(AppHost host)
         await profiles.UpdateAvailabilityAsync(new AvailabilityInfo { AvailableFrom = from, Percent = 80, Mode = WorkMode.Remote });
         await profiles.ExportAsync(new ExportOptions { Kind = ProfileExportKind.Short });
 
-        using var ctx = Context();
+        using var ctx = host.CreateContext();
         var page = ctx.Render<Home>();
         page.WaitForElement(".ring-label", Wait);
         var home = await profiles.GetHomeAsync();
@@ -197,7 +176,7 @@ public class ShellAndAdminJobTests(AppHost host)
     public async Task Quick_export_from_Home_opens_the_PDF_and_the_server_counts_it()
     {
         await FreshConsultantAsync();
-        using var ctx = Context();
+        using var ctx = host.CreateContext();
         var page = ctx.Render<Home>();
         page.WaitForElement(".action-tile", Wait);
 
@@ -218,17 +197,17 @@ public class ShellAndAdminJobTests(AppHost host)
     {
         await host.SignInAsync("berater@fenneria.test", "berater123!");
         string themeBefore;
-        using (var ctx = Context()) themeBefore = await ctx.Services.GetRequiredService<ThemeService>().GetAsync();
+        using (var ctx = host.CreateContext()) themeBefore = await ctx.Services.GetRequiredService<ThemeService>().GetAsync();
         var languageBefore = MauiUiPreferences.Stored;
         try
         {
-            using (var ctx = Context())
+            using (var ctx = host.CreateContext())
             {
                 var page = ctx.Render<Settings>();
                 await page.Find("[data-theme-option=dark]").ClickAsync(new MouseEventArgs());
                 Assert.Equal("dark", ctx.JSInterop.Invocations["fenneria.setTheme"][^1].Arguments[0]);
             }
-            using (var ctx = Context())
+            using (var ctx = host.CreateContext())
             {
                 var page = ctx.Render<Settings>();
                 page.WaitForAssertion(() => Assert.Equal("true", page.Find("[data-theme-option=dark]").GetAttribute("aria-checked")), Wait);
@@ -239,7 +218,7 @@ public class ShellAndAdminJobTests(AppHost host)
                 Assert.Equal("en", MauiUiPreferences.Stored);
                 Assert.True(page.Find("[data-language-option=de]").HasAttribute("disabled"));
             }
-            using (var ctx = Context())
+            using (var ctx = host.CreateContext())
             {
                 var page = ctx.Render<Settings>();
                 Assert.Equal("Settings", page.Find("h1").TextContent.Trim());
@@ -248,7 +227,7 @@ public class ShellAndAdminJobTests(AppHost host)
         }
         finally
         {
-            using var ctx = Context();
+            using var ctx = host.CreateContext();
             await ctx.Services.GetRequiredService<ThemeService>().SetAsync(themeBefore);
             await ctx.Services.GetRequiredService<IUiPreferences>().SetLanguageAsync(languageBefore);
         }
@@ -259,7 +238,7 @@ public class ShellAndAdminJobTests(AppHost host)
     public async Task About_shows_the_version_and_a_newer_release_prompts_and_opens_its_download()
     {
         await host.SignInAsync("berater@fenneria.test", "berater123!");
-        using (var ctx = Context())
+        using (var ctx = host.CreateContext())
         {
             var app = RenderAt(ctx, "einstellungen");
             app.WaitForElement("[data-app-info-button]", Wait).Click();
@@ -274,7 +253,7 @@ public class ShellAndAdminJobTests(AppHost host)
         config["Releases:Windows:Version"] = "99.0.0";
         try
         {
-            using var ctx = Context();
+            using var ctx = host.CreateContext();
             var app = RenderAt(ctx, "/");
             var prompt = app.WaitForElement("[data-update-prompt]", Wait);
             Assert.Equal(new AppVersion("99.0.0", 0).ToString(), prompt.GetAttribute("data-update-prompt"));
@@ -292,7 +271,7 @@ public class ShellAndAdminJobTests(AppHost host)
     public async Task Dashboard_period_change_loads_the_figures_for_that_period()
     {
         await host.SignInAsync("admin@fenneria.test", "admin123!");
-        using var ctx = Context();
+        using var ctx = host.CreateContext();
         var page = ctx.Render<Dashboard>();
         int Days() => page.Find("table.sf-chart-series").QuerySelectorAll("tbody tr").Length;
         page.WaitForAssertion(() => Assert.Equal(30, Days()), Wait);
@@ -313,7 +292,7 @@ public class ShellAndAdminJobTests(AppHost host)
     public async Task Users_are_searched_created_with_a_password_shown_once_and_edited()
     {
         await host.SignInAsync("admin@fenneria.test", "admin123!");
-        using var ctx = Context();
+        using var ctx = host.CreateContext();
         var page = ctx.Render<Users>();
         page.WaitForElement("tr.sf-grid-row", Wait);
 
