@@ -2,7 +2,6 @@
 using System.Globalization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using Microsoft.Extensions.DependencyInjection;
 
 namespace Syncfusion.Licensing
 {
@@ -21,12 +20,6 @@ namespace Syncfusion.Blazor
 {
     /// <summary>Chart themes the dashboard switches between; the stand-in's tables do not change with it.</summary>
     public enum Theme { Fluent2, Fluent2Dark }
-
-    /// <summary>The stand-in components need no services; this only keeps a registration call compiling.</summary>
-    public static class SyncfusionBlazorExtensions
-    {
-        public static IServiceCollection AddSyncfusionBlazor(this IServiceCollection services) => services;
-    }
 }
 
 namespace Syncfusion.Blazor.Internal

@@ -1,5 +1,4 @@
 using Microsoft.Extensions.DependencyInjection;
-using Syncfusion.Blazor;
 
 namespace Fenneria.Shared.Services;
 
@@ -13,9 +12,7 @@ public static class UiServices
     {
         // No ResourcesPath: AppStrings' own namespace already points at Localization/AppStrings.resx.
         services.AddLocalization();
-        // The host never registers the component library itself, so it is done here with the UI.
-        services.AddSyncfusionBlazor();
-        // Scoped like IJSRuntime, so each web view has its own theme and toast subscribers.
+        // Scoped like IJSRuntime, so each web view applies the theme itself and has its own toast subscribers.
         services.AddScoped<ThemeService>();
         services.AddScoped<ToastService>();
         return services;
