@@ -1,5 +1,6 @@
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using Fenneria.Domain;
 using Fenneria.Domain.Localization;
 using Xunit;
 
@@ -56,6 +57,8 @@ public class AppStringsTests
         foreach (var theme in ThemeOptions(sources))
             reads.AddRange([($"Settings_Theme_{theme}", 0), ($"Settings_Theme_{theme}_Hint", 0)]);
         reads.AddRange(ContentLanguages.Ui.Select(language => ($"Settings_Language_{language}_Hint", 0)));
+        // The skill catalogue builds keys from the skill status.
+        reads.AddRange(Enum.GetNames<SkillStatus>().Select(status => ($"SkillCatalog_Status_{status}", 0)));
 
         var problems = reads.GroupBy(r => r.Key).Where(g => g.Select(r => r.Args).Distinct().Count() > 1)
             .Select(g => $"{g.Key}: read with {string.Join(" and ", g.Select(r => r.Args).Distinct())} arguments").ToList();
