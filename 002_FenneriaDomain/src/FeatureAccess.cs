@@ -2,7 +2,8 @@ namespace Fenneria.Domain;
 
 /// <summary>
 /// Which feature each platform offers: the web and desktop offer everything, the phone only what its bottom bar
-/// lists. Admins see every user feature on every platform; the admin area needs the role and stays off the phone.
+/// lists, plus Settings. Admins see every user feature on every platform; the admin area needs the role and
+/// stays off the phone.
 /// </summary>
 public static class FeatureAccess
 {

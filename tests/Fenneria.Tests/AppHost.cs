@@ -16,6 +16,10 @@ using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
+// One test at a time: the job tests share one app and server, and UiCulture.Apply sets the whole
+// process's culture.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Fenneria.Tests;
 
 /// <summary>

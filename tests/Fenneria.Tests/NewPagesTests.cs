@@ -25,12 +25,13 @@ public class NewPagesTests(AppHost host)
     [Fact]
     public async Task Projects_added_on_the_page_reach_the_server_on_save()
     {
-        await host.SignInAsync("berater@fenneria.test", "berater123!");
+        await host.SignInFreshConsultantAsync("Erika", "Muster");
         using var ctx = host.CreateContext();
         var page = ctx.Render<Projects>();
         page.WaitForElement(".edit-list", Wait);
 
         page.Find(".edit-list .btn-tertiary").Click();
+        page.WaitForElement(".edit-row", Wait);
         // The new project's text boxes, in form order: title first, technologies second to last.
         IHtmlCollection<IElement> Boxes() => page.FindAll(".edit-row")[^1].QuerySelectorAll("input.sf-textbox");
         var title = "Testprojekt " + Guid.NewGuid().ToString("N")[..8];

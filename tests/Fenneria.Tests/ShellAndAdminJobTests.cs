@@ -315,7 +315,7 @@ public class ShellAndAdminJobTests(AppHost host)
         var password = page.WaitForElement(".sf-dialog code", Wait).TextContent;
         Assert.Contains(L("Users_CreatedPassword").TrimEnd(':'), page.Find(".sf-dialog").TextContent);
         page.Find(".sf-dialog-footer button").Click();
-        Assert.Empty(page.FindAll(".sf-dialog"));
+        page.WaitForAssertion(() => Assert.Empty(page.FindAll(".sf-dialog")), Wait);
         page.Find(".page-hero .btn-light").Click();
         Assert.Empty(page.FindAll(".sf-dialog code"));
         page.Find(".sf-dialog-close").Click();

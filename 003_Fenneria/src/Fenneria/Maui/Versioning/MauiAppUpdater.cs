@@ -25,7 +25,7 @@ public sealed class MauiAppUpdater(IAppEnvironment environment) : IAppUpdater
     {
         AppPlatform.Windows => versions.Windows,
         AppPlatform.Android => versions.Android,
-        _ => versions.Web
+        _ => null
     };
 
     public async Task InstallAsync(AppRelease release)
