@@ -10,6 +10,7 @@ using Fenneria.Shared.Services;
 using Fenneria.Shared.Versioning;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.WebView.Maui;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Localization;
@@ -101,5 +102,24 @@ public class StartAndSignInTests(AppHost host)
         Assert.False(Off());
         login.Find("#login-email").Input(" ");
         Assert.True(Off());
+    }
+
+    [Fact]
+    public async Task The_language_buttons_on_the_sign_in_page_switch_the_UI_language()
+    {
+        await host.SignOutAsync();
+        var before = MauiUiPreferences.Stored;
+        using var ctx = host.CreateContext();
+        try
+        {
+            var login = ctx.Render<Login>();
+            await login.Find("button[lang=en]").ClickAsync(new MouseEventArgs());
+            Assert.Equal("en", MauiUiPreferences.Stored);
+            Assert.Equal("true", ctx.Render<Login>().Find("button[lang=en]").GetAttribute("aria-current"));
+        }
+        finally
+        {
+            await ctx.Services.GetRequiredService<IUiPreferences>().SetLanguageAsync(before);
+        }
     }
 }
