@@ -83,7 +83,7 @@ namespace Syncfusion.Blazor.Charts
         }
     }
 
-    public class ChartPrimaryXAxis : ComponentBase
+    public class ChartPrimaryXAxis : ContentOnly
     {
         [CascadingParameter(Name = Sf.Host)] private object? Host { get; set; }
         [Parameter] public ValueType ValueType { get; set; }
@@ -91,55 +91,31 @@ namespace Syncfusion.Blazor.Charts
         [Parameter] public IntervalType IntervalType { get; set; }
         [Parameter] public EdgeLabelPlacement EdgeLabelPlacement { get; set; }
         [Parameter] public bool IsInversed { get; set; }
-        [Parameter] public RenderFragment? ChildContent { get; set; }
-
         protected override void OnParametersSet()
         {
             if (Host is SfChart chart) chart.XFormat = LabelFormat;
         }
-
-        protected override void BuildRenderTree(RenderTreeBuilder b) => b.AddContent(0, ChildContent);
     }
 
-    public class ChartPrimaryYAxis : ComponentBase
+    public class ChartPrimaryYAxis : ContentOnly
     {
         [CascadingParameter(Name = Sf.Host)] private object? Host { get; set; }
         [Parameter] public object? Minimum { get; set; }
         [Parameter] public double Interval { get; set; }
         [Parameter] public string? LabelFormat { get; set; }
-        [Parameter] public RenderFragment? ChildContent { get; set; }
-
         protected override void OnParametersSet()
         {
             if (Host is SfChart chart) chart.YFormat = LabelFormat;
         }
-
-        protected override void BuildRenderTree(RenderTreeBuilder b) => b.AddContent(0, ChildContent);
     }
 
-    public class ChartArea : ComponentBase
-    {
-        [Parameter] public RenderFragment? ChildContent { get; set; }
-        protected override void BuildRenderTree(RenderTreeBuilder b) => b.AddContent(0, ChildContent);
-    }
+    public class ChartArea : ContentOnly { }
 
-    public class ChartSeriesCollection : ComponentBase
-    {
-        [Parameter] public RenderFragment? ChildContent { get; set; }
-        protected override void BuildRenderTree(RenderTreeBuilder b) => b.AddContent(0, ChildContent);
-    }
+    public class ChartSeriesCollection : ContentOnly { }
 
-    public class AccumulationChartSeriesCollection : ComponentBase
-    {
-        [Parameter] public RenderFragment? ChildContent { get; set; }
-        protected override void BuildRenderTree(RenderTreeBuilder b) => b.AddContent(0, ChildContent);
-    }
+    public class AccumulationChartSeriesCollection : ContentOnly { }
 
-    public class ChartMarker : ComponentBase
-    {
-        [Parameter] public RenderFragment? ChildContent { get; set; }
-        protected override void BuildRenderTree(RenderTreeBuilder b) => b.AddContent(0, ChildContent);
-    }
+    public class ChartMarker : ContentOnly { }
 
     // Styling settings of the drawn chart: accepted, nothing to draw in a table.
     public class ChartAreaBorder : ComponentBase { [Parameter] public double Width { get; set; } }

@@ -24,6 +24,13 @@ namespace Syncfusion.Blazor
 
 namespace Syncfusion.Blazor.Internal
 {
+    /// <summary>Settings containers that only pass their children on (columns, tab items, series collections).</summary>
+    public abstract class ContentOnly : ComponentBase
+    {
+        [Parameter] public RenderFragment? ChildContent { get; set; }
+        protected override void BuildRenderTree(RenderTreeBuilder b) => b.AddContent(0, ChildContent);
+    }
+
     /// <summary>
     /// Shared plumbing. Settings children (columns, field settings, tab items, …) find their
     /// parent through one named cascade and register with it.

@@ -162,12 +162,7 @@ namespace Syncfusion.Blazor.Grids
         }
     }
 
-    public class GridColumns : ComponentBase
-    {
-        [Parameter] public RenderFragment? ChildContent { get; set; }
-
-        protected override void BuildRenderTree(RenderTreeBuilder b) => b.AddContent(0, ChildContent);
-    }
+    public class GridColumns : ContentOnly { }
 
     /// <summary>Registers with the grid; the grid renders header and cells from it.</summary>
     public class GridColumn : ComponentBase, IDisposable

@@ -61,12 +61,7 @@ namespace Syncfusion.Blazor.Navigations
         }
     }
 
-    public class TabItems : ComponentBase
-    {
-        [Parameter] public RenderFragment? ChildContent { get; set; }
-
-        protected override void BuildRenderTree(RenderTreeBuilder b) => b.AddContent(0, ChildContent);
-    }
+    public class TabItems : ContentOnly { }
 
     public class TabItem : ComponentBase, IDisposable
     {
