@@ -1,4 +1,5 @@
 // Stand-in for the Fenneria backend server: the admin area (dashboard, users, skill catalogue, activities).
+using System.Net.Mail;
 using System.Security.Cryptography;
 using Fenneria.Domain;
 using Fenneria.Domain.Api;
@@ -92,6 +93,7 @@ public static class AdminRoutes
         if (string.IsNullOrWhiteSpace(body.Email) || string.IsNullOrWhiteSpace(body.FirstName) || string.IsNullOrWhiteSpace(body.LastName))
             return Problem(400, "Bitte geben Sie E-Mail-Adresse, Vor- und Nachnamen an.");
         var email = body.Email.Trim();
+        if (!MailAddress.TryCreate(email, out _)) return Problem(400, "Bitte geben Sie eine gültige E-Mail-Adresse an.");
         if (store.Accounts.Any(a => a.Email.Equals(email, StringComparison.OrdinalIgnoreCase)))
             return Problem(409, $"Ein Benutzer mit „{email}“ existiert bereits.");
         var generated = string.IsNullOrWhiteSpace(body.Password)

@@ -18,6 +18,8 @@ public static class BrokerRoutes
         // Id 0 creates; any other id must be one of the caller's own brokers.
         routes.MapPost(ApiRoutes.Brokers, (HttpContext http, Store store, Broker body) =>
         {
+            if (string.IsNullOrWhiteSpace(body.Company) || string.IsNullOrWhiteSpace(body.Email))
+                return Problem(400, "Bitte geben Sie Firma und E-Mail-Adresse an.");
             var user = http.Caller().Id;
             var broker = body.Id == 0 ? null : store.Brokers.Find(b => b.Id == body.Id && b.UserId == user);
             if (body.Id != 0 && broker is null) return Problem(404, "Diesen Vermittler gibt es nicht.");

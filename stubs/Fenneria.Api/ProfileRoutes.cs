@@ -56,6 +56,8 @@ public static class ProfileRoutes
     /// </summary>
     private static IResult SaveProfile(HttpContext http, Store store, UserProfile body)
     {
+        if (string.IsNullOrWhiteSpace(body.FirstName) || string.IsNullOrWhiteSpace(body.LastName))
+            return Problem(400, "Bitte geben Sie Vor- und Nachnamen an.");
         var old = store.Profiles[http.Caller().Id];
         body.Id = old.Id;
         body.UserId = old.UserId;

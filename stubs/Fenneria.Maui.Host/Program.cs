@@ -60,13 +60,6 @@ web.Use(async (ctx, next) =>
     ctx.Response.Headers.CacheControl = "no-cache";
     await ctx.Response.WriteAsync(html);
 });
-// The page links Fenneria.Maui.styles.css; the scoped-CSS bundle built here is named after the host.
-var appStyles = $"/{typeof(MauiProgram).Assembly.GetName().Name}.styles.css";
-web.Use((ctx, next) =>
-{
-    if (ctx.Request.Path == appStyles) ctx.Request.Path = $"/{web.Environment.ApplicationName}.styles.css";
-    return next(ctx);
-});
 web.UseStaticFiles();
 
 Console.WriteLine($"Fenneria ({platform}, data in {dataDir}) on {baseUri}");

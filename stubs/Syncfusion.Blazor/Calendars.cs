@@ -7,7 +7,7 @@ using Syncfusion.Blazor.Inputs;
 
 namespace Syncfusion.Blazor.Calendars
 {
-    public enum CalendarView { Month, Year, Decade }
+    public enum CalendarView { Month, Year }
 
     /// <summary>
     /// Start and Depth both at Year make it a month picker (input type="month"), which stores the

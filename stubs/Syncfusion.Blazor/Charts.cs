@@ -8,12 +8,12 @@ using Syncfusion.Blazor.Internal;
 namespace Syncfusion.Blazor.Charts
 {
     public enum ValueType { Double, DateTime, Category }
-    public enum IntervalType { Auto, Years, Months, Days }
-    public enum EdgeLabelPlacement { None, Hide, Shift }
-    public enum LegendPosition { Auto, Top, Left, Bottom, Right }
-    public enum Alignment { Center, Near, Far }
-    public enum ChartSeriesType { Line, Column, Bar, StackingColumn }
-    public enum LabelPosition { Auto, Outer, Top, Bottom, Middle }
+    public enum IntervalType { Auto }
+    public enum EdgeLabelPlacement { Shift }
+    public enum LegendPosition { Left }
+    public enum Alignment { Near }
+    public enum ChartSeriesType { Column, Bar, StackingColumn }
+    public enum LabelPosition { Outer }
 
     /// <summary>Renders its children in a cascade; the axes hand their label formats to it for the series tables.</summary>
     public class SfChart : ComponentBase

@@ -10,7 +10,7 @@ namespace Syncfusion.Blazor.DropDowns
     /// The only FilterType: the Grids filter settings use it too, so pages importing both
     /// namespaces never see two of them.
     /// </summary>
-    public enum FilterType { StartsWith, EndsWith, Contains, FilterBar, Excel, Menu, CheckBox }
+    public enum FilterType { Contains, Excel }
 
     public class ChangeEventArgs<TValue, TItem>
     {
@@ -100,7 +100,7 @@ namespace Syncfusion.Blazor.DropDowns
 
     /// <summary>
     /// Free text with suggestions: a text input and a datalist of the items matching the typed
-    /// text (by FilterType, from MinLength characters on). Every keystroke is reported.
+    /// text (containing it, from MinLength characters on). Every keystroke is reported.
     /// </summary>
     public class SfAutoComplete<TValue, TItem> : ComponentBase, IFieldHost
     {
@@ -128,12 +128,8 @@ namespace Syncfusion.Blazor.DropDowns
             StateHasChanged();
         }
 
-        private bool Matches(string candidate, string typed) => typed.Length < Math.Max(1, MinLength) || FilterType switch
-        {
-            FilterType.StartsWith => candidate.StartsWith(typed, StringComparison.CurrentCultureIgnoreCase),
-            FilterType.EndsWith => candidate.EndsWith(typed, StringComparison.CurrentCultureIgnoreCase),
-            _ => candidate.Contains(typed, StringComparison.CurrentCultureIgnoreCase),
-        };
+        private bool Matches(string candidate, string typed) =>
+            typed.Length < Math.Max(1, MinLength) || candidate.Contains(typed, StringComparison.CurrentCultureIgnoreCase);
 
         protected override void BuildRenderTree(RenderTreeBuilder b)
         {

@@ -6,8 +6,8 @@ using Syncfusion.Blazor.Internal;
 
 namespace Syncfusion.Blazor.Grids
 {
-    public enum TextAlign { Left, Right, Center, Justify }
-    public enum ClipMode { Clip, Ellipsis, EllipsisWithTooltip }
+    public enum TextAlign { Left, Center }
+    public enum ClipMode { Ellipsis, EllipsisWithTooltip }
 
     public class RecordClickEventArgs<TValue> { public TValue RowData { get; set; } = default!; }
 
@@ -123,7 +123,7 @@ namespace Syncfusion.Blazor.Grids
                 {
                     var text = Sf.Text(string.IsNullOrEmpty(column.Field) ? null : Sf.Read(row, column.Field));
                     b.OpenElement(29, "td");
-                    b.AddAttribute(30, "class", column.ClipMode == ClipMode.Clip ? null : "sf-grid-clip");
+                    b.AddAttribute(30, "class", "sf-grid-clip");
                     b.AddAttribute(31, "title", column.ClipMode == ClipMode.EllipsisWithTooltip ? text : null);
                     b.AddAttribute(32, "style", $"text-align:{column.TextAlign.ToString().ToLowerInvariant()}");
                     if (column.Template is not null) b.AddContent(33, column.Template, row!);

@@ -7,10 +7,10 @@ using Syncfusion.Blazor.Internal;
 namespace Syncfusion.Blazor.Inputs
 {
     public enum InputType { Text, Email, Password, Tel }
-    public enum AutoComplete { On, Off }
-    public enum Resize { None, Both, Horizontal, Vertical }
-    public enum FloatLabelType { Never, Always, Auto }
-    public enum Placement { None, Before, After, Both }
+    public enum AutoComplete { On }
+    public enum Resize { None, Both, Vertical }
+    public enum FloatLabelType { Never }
+    public enum Placement { None, Both }
 
     public class InputEventArgs { public string Value { get; set; } = ""; }
     public class ChangedEventArgs { public string Value { get; set; } = ""; }

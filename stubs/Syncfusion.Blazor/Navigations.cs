@@ -5,7 +5,7 @@ using Syncfusion.Blazor.Internal;
 
 namespace Syncfusion.Blazor.Navigations
 {
-    public enum OverflowMode { Scrollable, Popup }
+    public enum OverflowMode { Scrollable }
 
     /// <summary>
     /// The tab items register here for the header buttons; each item renders its own content while

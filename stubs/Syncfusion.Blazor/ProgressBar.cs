@@ -1,4 +1,4 @@
-// Stand-in for Syncfusion Blazor ProgressBar, written from the app's calls: the value as a plain ring or bar.
+// Stand-in for Syncfusion Blazor ProgressBar, written from the app's calls: the value as a plain ring.
 using System.Globalization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -6,10 +6,10 @@ using Syncfusion.Blazor.Internal;
 
 namespace Syncfusion.Blazor.ProgressBar
 {
-    public enum ProgressType { Linear, Circular }
-    public enum CornerType { Auto, Square, Round, Round4px }
+    public enum ProgressType { Circular }
+    public enum CornerType { Round }
 
-    /// <summary>The circular type is a conic gradient masked to a ring of TrackThickness pixels.</summary>
+    /// <summary>A conic gradient masked to a ring of TrackThickness pixels; the app draws only the circular type.</summary>
     public class SfProgressBar : ComponentBase
     {
         [Parameter] public ProgressType Type { get; set; }
@@ -38,20 +38,9 @@ namespace Syncfusion.Blazor.ProgressBar
             b.AddAttribute(2, "aria-valuemin", Sf.Invariant(Minimum));
             b.AddAttribute(3, "aria-valuemax", Sf.Invariant(Maximum));
             b.AddAttribute(4, "aria-valuenow", Sf.Invariant(Value));
-            if (Type == ProgressType.Circular)
-            {
-                var mask = $"radial-gradient(farthest-side, transparent {ring}, #000 {ring})";
-                b.AddAttribute(5, "class", "sf-progress sf-progress-circular");
-                b.AddAttribute(6, "style", $"{size}border-radius:50%;background:conic-gradient({ProgressColor} {pct}, {TrackColor} 0);-webkit-mask:{mask};mask:{mask}");
-            }
-            else
-            {
-                b.AddAttribute(7, "class", "sf-progress sf-progress-linear");
-                b.AddAttribute(8, "style", $"{size}background:{TrackColor}");
-                b.OpenElement(9, "div");
-                b.AddAttribute(10, "style", $"width:{pct};height:100%;background:{ProgressColor}");
-                b.CloseElement();
-            }
+            var mask = $"radial-gradient(farthest-side, transparent {ring}, #000 {ring})";
+            b.AddAttribute(5, "class", "sf-progress sf-progress-circular");
+            b.AddAttribute(6, "style", $"{size}border-radius:50%;background:conic-gradient({ProgressColor} {pct}, {TrackColor} 0);-webkit-mask:{mask};mask:{mask}");
             b.AddContent(11, ChildContent);
             b.CloseElement();
         }

@@ -87,12 +87,12 @@ public class DomainRulesTests
     [InlineData(AttachmentKind.None, null)]
     [InlineData(AttachmentKind.Short, "Please find my current short profile attached.")]
     [InlineData(AttachmentKind.Both, "Please find my current short and long profile attached.")]
-    public void Body_mentions_the_attachment_and_availability(AttachmentKind attachment, string? attachmentLine)
+    public void Body_mentions_the_attachment_availability_and_note(AttachmentKind attachment, string? attachmentLine)
     {
         using var _ = CultureScope.For("en");
-        var profile = new UserProfile { FirstName = "Anna", LastName = "Meier", WorkMode = WorkMode.Remote, AvailableFrom = DateOnly.FromDateTime(DateTime.Today), AvailabilityPercent = 80 };
+        var profile = new UserProfile { FirstName = "Anna", LastName = "Meier", WorkMode = WorkMode.Remote, AvailableFrom = DateOnly.FromDateTime(DateTime.Today), AvailabilityPercent = 80, AvailabilityNote = "On site from March." };
         var attached = attachmentLine is null ? "" : attachmentLine + "\n";
-        Assert.Equal($"Hello,\n\nI am available for new projects immediately at 80 % (Remote).\n{attached}\nKind regards\nAnna Meier",
+        Assert.Equal($"Hello,\n\nI am available for new projects immediately at 80 % (Remote).\nOn site from March.\n{attached}\nKind regards\nAnna Meier",
             BrokerMessages.DefaultBody(profile, attachment));
     }
 

@@ -172,6 +172,8 @@ public class ProfileJobTests(AppHost host)
         await page.Find(".row button.btn-secondary").ClickAsync(new());
         Assert.Equal("Ab Mai", (await Client<IProfileClient>().GetHomeAsync()).Availability.Note);
         Assert.EndsWith("vermittler?informieren=1", navigation.Uri);
+        var brokerPage = ctx.Render<Brokers>();
+        brokerPage.WaitForAssertion(() => Assert.Contains("\nAb Mai\n", brokerPage.Find("textarea").GetAttribute("value")), Wait);
     }
 
     [Fact]

@@ -206,6 +206,7 @@ public class ShellAndAdminJobTests(AppHost host)
                 var page = ctx.Render<Settings>();
                 await page.Find("[data-theme-option=dark]").ClickAsync(new MouseEventArgs());
                 Assert.Equal("dark", ctx.JSInterop.Invocations["fenneria.setTheme"][^1].Arguments[0]);
+                Assert.Equal("dark", await ctx.Services.GetRequiredService<IUiPreferences>().GetThemeAsync());
             }
             using (var ctx = host.CreateContext())
             {

@@ -28,6 +28,7 @@ public static class BrokerMessages
                 ? Texts.Format("BrokerMail_AvailablePercent", phrase, percent, profile.WorkMode.ToDisplay())
                 : Texts.Format("BrokerMail_Available", phrase, profile.WorkMode.ToDisplay()));
         }
+        if (!string.IsNullOrWhiteSpace(profile?.AvailabilityNote)) lines.Add(profile.AvailabilityNote);
         if (attachment != AttachmentKind.None) lines.Add(Texts.Get($"BrokerMail_Attachment_{attachment}"));
         lines.AddRange(["", Texts.Get("BrokerMail_Closing")]);
         if (!string.IsNullOrWhiteSpace(profile?.FullName)) lines.Add(profile.FullName);

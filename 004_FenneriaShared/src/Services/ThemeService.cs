@@ -3,26 +3,24 @@ using Microsoft.JSInterop;
 namespace Fenneria.Shared.Services;
 
 /// <summary>
-/// The colour theme: "system", "light" or "dark". The choice is kept for the app's run and applied
-/// to the page through <c>fenneria.setTheme</c>; "system" follows the device's dark setting.
+/// The colour theme: "system", "light" or "dark". The choice is kept in the device's preferences and
+/// applied to the page through <c>fenneria.setTheme</c>; "system" follows the device's dark setting.
 /// </summary>
-public sealed class ThemeService(IJSRuntime js)
+public sealed class ThemeService(IJSRuntime js, IUiPreferences preferences)
 {
     public static IReadOnlyList<string> Options { get; } = ["system", "light", "dark"];
 
-    /// <summary>Static, so a reload of the page (a new scope, as after a language switch) keeps the choice.</summary>
-    private static string theme = "system";
     private bool applied;
 
     /// <summary>Raised after a new choice was applied, so the layout can cascade DarkMode again.</summary>
     public event Action? Changed;
 
-    public Task<string> GetAsync() => Task.FromResult(theme);
+    public async Task<string> GetAsync() => await preferences.GetThemeAsync() ?? "system";
 
     public async Task SetAsync(string option)
     {
-        theme = option;
-        await ApplyAsync();
+        await preferences.SetThemeAsync(option);
+        await ApplyAsync(option);
         Changed?.Invoke();
     }
 
@@ -32,7 +30,8 @@ public sealed class ThemeService(IJSRuntime js)
     /// </summary>
     public async Task<bool> IsDarkAsync()
     {
-        if (!applied) await ApplyAsync();
+        var theme = await GetAsync();
+        if (!applied) await ApplyAsync(theme);
         return theme switch
         {
             "dark" => true,
@@ -41,7 +40,7 @@ public sealed class ThemeService(IJSRuntime js)
         };
     }
 
-    private async Task ApplyAsync()
+    private async Task ApplyAsync(string theme)
     {
         applied = true;
         await js.InvokeVoidAsync("fenneria.setTheme", theme);

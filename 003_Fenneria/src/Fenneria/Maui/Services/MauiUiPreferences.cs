@@ -5,11 +5,12 @@ using Fenneria.Shared.Services;
 namespace Fenneria.Maui.Services;
 
 /// <summary>
-/// The UI language lives in the app's preferences, so it holds across restarts.
+/// The UI language and theme live in the app's preferences, so it holds across restarts.
 /// </summary>
 public sealed class MauiUiPreferences(NavigationManager navigation) : IUiPreferences
 {
     private const string LanguageKey = "ui.language";
+    private const string ThemeKey = "ui.theme";
 
     /// <summary>Read synchronously, because MauiProgram applies it before the first render.</summary>
     public static string Stored => Preferences.Default.Get(LanguageKey, "system");
@@ -25,6 +26,14 @@ public sealed class MauiUiPreferences(NavigationManager navigation) : IUiPrefere
         Preferences.Default.Set(LanguageKey, language);
         UiCulture.Apply(language);
         navigation.NavigateTo(navigation.Uri, forceLoad: true);
+        return Task.CompletedTask;
+    }
+
+    public Task<string?> GetThemeAsync() => Task.FromResult(Preferences.Default.Get<string?>(ThemeKey, null));
+
+    public Task SetThemeAsync(string theme)
+    {
+        Preferences.Default.Set(ThemeKey, theme);
         return Task.CompletedTask;
     }
 }
