@@ -5,7 +5,7 @@ using Fenneria.Shared.Services;
 namespace Fenneria.Maui.Services;
 
 /// <summary>
-/// The UI language and theme live in the app's preferences, so it holds across restarts.
+/// The UI language and theme live in the app's preferences, so they hold across restarts.
 /// </summary>
 public sealed class MauiUiPreferences(NavigationManager navigation) : IUiPreferences
 {
