@@ -7,25 +7,23 @@ using Syncfusion.Blazor.Internal;
 
 namespace Syncfusion.Blazor.Buttons
 {
-    /// <summary>
-    /// Only a Type naming Submit (Login passes "ButtonType.Submit") or Reset gives a form button;
-    /// everything else is type="button", so buttons inside forms never submit by accident.
-    /// </summary>
+    /// <summary>Button is the default, so buttons inside forms never submit by accident.</summary>
+    public enum ButtonType { Button, Submit }
+
+    /// <summary>Only Type Submit (Login's) gives a form button; everything else is type="button".</summary>
     public class SfButton : ComponentBase
     {
         [Parameter] public RenderFragment? ChildContent { get; set; }
         [Parameter] public string? CssClass { get; set; }
         [Parameter] public bool IsPrimary { get; set; }
-        [Parameter] public string? Type { get; set; }
+        [Parameter] public ButtonType Type { get; set; }
         [Parameter] public bool Disabled { get; set; }
         [Parameter] public EventCallback<MouseEventArgs> OnClick { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder b)
         {
-            var type = Type ?? "";
             b.OpenElement(0, "button");
-            b.AddAttribute(1, "type", type.Contains("Submit", StringComparison.OrdinalIgnoreCase) ? "submit"
-                : type.Contains("Reset", StringComparison.OrdinalIgnoreCase) ? "reset" : "button");
+            b.AddAttribute(1, "type", Type == ButtonType.Submit ? "submit" : "button");
             b.AddAttribute(2, "class", Sf.Css("sf-btn", IsPrimary ? "sf-btn-primary" : null, CssClass));
             b.AddAttribute(3, "disabled", Disabled);
             b.AddAttribute(4, "onclick", OnClick);

@@ -119,9 +119,10 @@ public static class ProfileFormat
         if (text.Length <= maxLength) return text;
         var window = text[..maxLength];
         var sentenceEnd = -1;
-        // Stops at i = 1 so window[i - 1] stays in range; text[i] is valid because i < maxLength ≤
-        // text length.
-        for (var i = window.Length - 1; i > 0; i--)
+        // Starts at i = maxLength so a sentence ending on the last allowed character counts; stops
+        // at i = 1 so window[i - 1] stays in range; text[i] is valid because i ≤ maxLength < text
+        // length.
+        for (var i = window.Length; i > 0; i--)
             if (window[i - 1] is '.' or '!' or '?' && char.IsWhiteSpace(text[i]))
             {
                 sentenceEnd = i - 1;

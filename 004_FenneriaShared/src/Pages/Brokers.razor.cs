@@ -753,6 +753,11 @@ namespace Fenneria.Shared.Pages
                 var translated = code == sourceLanguage
                     ? profile
                     : await Translations.GetTranslatedProfileAsync(code);
+                // A later chip has been chosen meanwhile; its own call fills the template.
+                if (code != language)
+                {
+                    return;
+                }
                 // Overwrites any subject and message the user has edited by hand.
                 FillTemplate(translated);
             }

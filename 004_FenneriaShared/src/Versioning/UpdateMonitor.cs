@@ -179,14 +179,17 @@ public sealed class UpdateMonitor : IDisposable
         // The first tick arrives one interval after creation, so the immediate check below covers
         // start-up.
         using var timer = new PeriodicTimer(Interval);
+        // Taken once: after Dispose the source's Token property throws, while this copy still
+        // reports the cancellation that ends the loop.
+        var token = stopping.Token;
 
         try
         {
-            await CheckAsync(stopping.Token);
+            await CheckAsync(token);
 
-            while (await timer.WaitForNextTickAsync(stopping.Token))
+            while (await timer.WaitForNextTickAsync(token))
             {
-                await CheckAsync(stopping.Token);
+                await CheckAsync(token);
             }
         }
         catch (OperationCanceledException)

@@ -1172,7 +1172,14 @@ public class Dashboard : ComponentBase
         {
             // The derived lists are assigned only after this call succeeds. On failure, data and
             // every list keep their previous values.
-            data = await Admin.GetDashboardAsync(period);
+            var snapshot = await Admin.GetDashboardAsync(period);
+            // A later click has changed the period meanwhile; its own load brings that period's
+            // figures, so this older answer must not overwrite them.
+            if (period != days)
+            {
+                return;
+            }
+            data = snapshot;
             // DateOnly becomes midnight DateTime for the chart's DateTime axis. No time zone is
             // applied.
             Daily = data.ActivityByDay.Select(d => new DayPoint

@@ -135,7 +135,7 @@ public class Login : ComponentBase
         builder.OpenComponent<SfButton>(58);
         builder.AddComponentParameter(59, "CssClass", "e-primary auth-submit");
         builder.AddComponentParameter(60, "IsPrimary", true);
-        builder.AddComponentParameter(61, "Type", "ButtonType.Submit");
+        builder.AddComponentParameter(61, "Type", ButtonType.Submit);
         builder.AddComponentParameter(62, "Disabled", busy || !CanSubmit);
         builder.AddAttribute(63, "ChildContent", (RenderFragment)(content =>
         {
